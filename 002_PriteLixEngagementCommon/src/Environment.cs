@@ -1,0 +1,9 @@
+namespace PriteLix.Engagement.Common
+{
+    public enum Environment
+    {
+        Development,
+        Test,
+        Production,
+    }
+}
