@@ -21,8 +21,8 @@ namespace PriteLix.Engagement.ClientApp
 			{
 				base.OnCreate (savedInstanceState);
 
-				SetContentView(Resource.Layout.Downloading);
-				this.FindViewById<ImageView>(Resource.Id.logo).SetImageResource(Utilities.GetClientSpecificImageResourceId(CredentialsService.ClientName, Resources, Resource.Drawable.logo));
+				SetContentView(Resource.Layout.DownloadingLayout);
+				this.FindViewById<ImageView>(Resource.Id.downloading_banner).SetImageResource(Utilities.GetClientSpecificImageResourceId(CredentialsService.ClientName, Resources, Resource.Drawable.PageHeading_Default));
 
 				this.dlg = new ProgressDialog(this);
 				this.dlg.SetCancelable(true);

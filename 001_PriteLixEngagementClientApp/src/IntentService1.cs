@@ -8,7 +8,6 @@ using Android.Support.V4.App;
 using Android.Util;
 
 using Gcm;
-using Microsoft.WindowsAzure.Messaging;
 using PriteLix.Engagement.Common;
 
 namespace PriteLix.Engagement.ClientApp

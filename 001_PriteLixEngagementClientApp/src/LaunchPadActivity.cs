@@ -9,6 +9,7 @@ using Android.Content;
 using System.Linq;
 using System.Collections.Generic;
 using Android.Graphics;
+using Android.Views;
 using PriteLix.Engagement.Common;
 
 namespace PriteLix.Engagement.ClientApp
@@ -46,7 +47,7 @@ namespace PriteLix.Engagement.ClientApp
 					return;
 				}
 
-				SetContentView(Resource.Layout.Launchpad);
+				SetContentView(Resource.Layout.LaunchPad);
 
 				// Title
 				string title = Intent.GetStringExtra("Title");
@@ -74,7 +75,7 @@ namespace PriteLix.Engagement.ClientApp
 					launchItems = ((MyApplication)this.ApplicationContext).Hierarchy.ZoneItems(zone).ToList();
 				}
 
-				TableLayout table = this.FindViewById<TableLayout>(Resource.Id.TableLayout1);
+				TableLayout table = this.FindViewById<TableLayout>(Resource.Id.launch_pad_table_layout);
 				TableRow currentRow = new TableRow(this);
 				int counter = 0;
 				int columns = 0;
@@ -91,7 +92,7 @@ namespace PriteLix.Engagement.ClientApp
 					button.SetScaleType(ImageView.ScaleType.FitXy);
 					if (item is LaunchpadDummyItem)
 					{
-						button.SetImageResource(Resource.Drawable.start);
+						button.SetImageResource(Resource.Drawable.BlankTile);
 					}
 					else
 					{
@@ -112,7 +113,7 @@ namespace PriteLix.Engagement.ClientApp
 					counter++;
 				}
 
-				this.FindViewById<ImageView>(Resource.Id.logo).SetImageResource(Utilities.GetClientSpecificImageResourceId(CredentialsService.ClientName, Resources, Resource.Drawable.logo));
+				this.FindViewById<ImageView>(Resource.Id.launch_pad_banner).SetImageResource(Utilities.GetClientSpecificImageResourceId(CredentialsService.ClientName, Resources, Resource.Drawable.PageHeading_Default));
 			}
 			catch (Exception ex)
 			{

@@ -55,12 +55,12 @@ namespace PriteLix.Engagement.ClientApp
 			}
 			else
 			{
-				view = activity.LayoutInflater.Inflate(Resource.Layout.LaunchGridItem, null);
+				view = activity.LayoutInflater.Inflate(Resource.Layout.LaunchPadGridItem, null);
 			}
 
 			view.Visibility = ViewStates.Visible;
 
-			var image = view.FindViewById<ImageView>(Resource.Id.imageViewForGrid);
+			var image = view.FindViewById<ImageView>(Resource.Id.LaunchPadGridItemImage);
 
 			try
 			{
@@ -73,12 +73,12 @@ namespace PriteLix.Engagement.ClientApp
 
 				if (image.Width != image.Height || image.Drawable == null)
 				{
-					image.SetImageResource(Resource.Drawable.start);
+					image.SetImageResource(Resource.Drawable.BlankTile);
 				}
 			}
 			catch (Exception ex)
 			{
-				image.SetImageResource (Resource.Drawable.start);
+				image.SetImageResource (Resource.Drawable.BlankTile);
 				TrackingService.ReportErrorOnceOnly(ex, "Path", item.ImagePath);
 			}
 

@@ -16,13 +16,13 @@ namespace PriteLix.Engagement.ClientApp
 		public override bool OnCreateOptionsMenu (IMenu menu)
 		{
 			MenuInflater inflater = MenuInflater;
-			inflater.Inflate (Resource.Menu.menu, menu);
+			inflater.Inflate (Resource.Menu.MyMenu, menu);
 			return true;
 		}
 
 		public override bool OnMenuItemSelected (int featureId, IMenuItem item)
 		{
-			if (item.ItemId == Resource.Id.action_menu)
+			if (item.ItemId == Resource.Id.menu)
 			{
 				StartActivity (typeof(MyMenuActivity));
 			}

@@ -6,7 +6,6 @@ using Android.Util;
 using Android.Support.V4.App;
 
 using Gcm;
-using Microsoft.WindowsAzure.Messaging;
 using PriteLix.Engagement.Common;
 
 namespace PriteLix.Engagement.ClientApp
@@ -74,7 +73,7 @@ namespace PriteLix.Engagement.ClientApp
 			PendingIntent resultPendingIntent = PendingIntent.GetActivity(context, 0, nextActivityIntent, PendingIntentFlags.UpdateCurrent);
 
 			var builder = new NotificationCompat.Builder(context)
-				.SetSmallIcon(Resource.Drawable.notification)
+				.SetSmallIcon(Resource.Drawable.Icon)
 				.SetContentTitle(title)
 				.SetContentText(message)
 				.SetStyle(new NotificationCompat.BigTextStyle().BigText(message))

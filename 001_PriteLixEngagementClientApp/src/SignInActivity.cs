@@ -48,6 +48,12 @@ namespace PriteLix.Engagement.ClientApp
                     Resource.Drawable.PageHeading_Default
                 ));
 
+            var message = Intent.GetStringExtra("Message");
+            if (!String.IsNullOrEmpty(message))
+            {
+                FindViewById<TextView>(Resource.Id.SignIn_Message).Text = message;
+            }
+
             var signInButton = FindViewById<Button>(Resource.Id.SignIn_Button);
             signInButton.Click += SignInButton_Click;
 

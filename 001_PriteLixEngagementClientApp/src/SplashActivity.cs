@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
+using PriteLix.Engagement.Common;
 
 namespace PriteLix.Engagement.ClientApp
 {
@@ -13,6 +14,7 @@ namespace PriteLix.Engagement.ClientApp
         protected async override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
+            PushNotificationService.RegisterPushNotificationClient();
 
             // A short pause before leaving the splash screen. NoHistory removes this activity from
             // the back stack.

@@ -148,10 +148,10 @@ namespace PriteLix.Engagement.Common
         private static string StripImageBinariesFromJson(string json)
         {
             var jsonArray = JArray.Parse(json);
-            foreach (JToken jsonItem in jsonArray.Values())
+            foreach (JToken jsonItem in jsonArray)
             {
                 var image = jsonItem.SelectToken("ImageBase64");
-                if (image != null) image.Remove();
+                if (image != null) image.Replace(JValue.CreateNull());
             }
             return jsonArray.ToString();
         }
