@@ -1,20 +1,27 @@
 // Does the Android host's part for the app: a device whose home folder is named on the command
-// line, the app's process started on it, then one user command a line from standard input, the
-// screen printed after each. The commands are listed in the README.
+// line, the app pointed at the hub named after it (host:port, in the Development environment),
+// the app's process started on it, then one user command a line from standard input, the screen
+// printed after each. The commands are listed in the README.
 using System;
 using System.IO;
 using Android.Runtime;
 using Device;
 using PriteLix.Engagement.ClientApp;
+using PriteLix.Engagement.Common;
 
 if (args.Length < 1)
 {
-	Console.Error.WriteLine("usage: Example <device home folder>");
+	Console.Error.WriteLine("usage: Example <device home folder> [hub host:port]");
 	return 2;
 }
 var home = Path.GetFullPath(args[0]);
 Directory.CreateDirectory(Path.Combine(home, "Documents"));
-Environment.SetEnvironmentVariable("HOME", home);
+System.Environment.SetEnvironmentVariable("HOME", home);
+if (args.Length > 1)
+{
+	Configuration.Environment = PriteLix.Engagement.Common.Environment.Development;
+	Configuration.HapiDomain_DEV_ENVIRONMENT = args[1];
+}
 
 Run(() => Host.Launch(new MyApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer)));
 string line;

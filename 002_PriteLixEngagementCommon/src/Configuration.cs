@@ -11,6 +11,7 @@ namespace PriteLix.Engagement.Common
         public static string ClientOrClientGroupLogonRestriction_DEV_ENVIRONMENT = "Example Client";
         public static string ClientOrClientGroupLogonRestriction_TEST_ENVIRONMENT = "Example Client";
 		public static string ClientOrClientGroupLogonRestriction_PRODUCTION_ENVIRONMENT = "Example Client";
+        public static string HapiDomain_DEV_ENVIRONMENT = "dev.staging.example";
         public static string HomepageTitle = "Example hub app";
         public static Version BuildVersion = new Version(5, 0, 6, 506);
         public static string XamarinInsightsId_PRODUCTION_ENVIRONMENT = "YOUR_XAMARIN_INSIGHTS_API_KEY";

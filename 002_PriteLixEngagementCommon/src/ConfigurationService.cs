@@ -13,7 +13,7 @@ namespace PriteLix.Engagement.Common
                     case Infrastructure.Hapi:
                         switch (Environment)
                         {
-                            case Environment.Development: return "dev.staging.example";
+                            case Environment.Development: return Configuration.HapiDomain_DEV_ENVIRONMENT;
                             case Environment.Test: return "test.staging.example";
                             case Environment.Production: return "www.benefitshub.example";
                             default: throw new InvalidOperationException("Unknown environment: " + Environment.ToString());
