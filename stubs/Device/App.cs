@@ -160,8 +160,7 @@ namespace Android.App
 
 	public class Notification
 	{
-		public string Title, Text, Ticker;
-		public int SmallIcon, Priority;
+		public string Title, Text;
 		public bool AutoCancel;
 		public PendingIntent ContentIntent;
 		internal string Tag;
@@ -178,17 +177,15 @@ namespace Android.App
 		}
 	}
 
-	public enum DownloadStatus { Pending = 1, Running = 2, Paused = 4, Successful = 8, Failed = 16 }
+	public enum DownloadStatus { Running = 2, Successful = 8, Failed = 16 }
 
-	public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1, Hidden = 2 }
+	public enum DownloadVisibility { VisibleNotifyCompleted = 1 }
 
 	public class DownloadManager : Java.Lang.Object
 	{
 		public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE";
 		public const string ExtraDownloadId = "extra_download_id";
 		public const string ColumnLocalUri = "local_uri";
-		private const string ColumnId = "_id";
-		private const string ColumnStatus = "status";
 
 		internal static readonly HttpClient Http = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = false, UseCookies = false });
 		private readonly List<(long Id, DownloadStatus Status, string LocalUri)> downloads = new();
@@ -225,10 +222,10 @@ namespace Android.App
 
 		public ICursor InvokeQuery(Query query)
 		{
-			var cursor = new MatrixCursor(new[] { ColumnId, ColumnStatus, ColumnLocalUri });
+			var cursor = new MatrixCursor(new[] { ColumnLocalUri });
 			foreach (var download in downloads)
 				if ((query.Ids == null || query.Ids.Contains(download.Id)) && (query.Status == 0 || (query.Status & download.Status) != 0))
-					cursor.AddRow(new object[] { download.Id, (int)download.Status, download.LocalUri });
+					cursor.AddRow(new object[] { download.LocalUri });
 			return cursor;
 		}
 

@@ -146,7 +146,7 @@ namespace Android.Database
 
 namespace Android.Content.PM
 {
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+	public enum ScreenOrientation { Portrait = 1 }
 
 	public class PackageManager { }
 }
@@ -234,11 +234,7 @@ namespace Android.Content
 		public ActivityNotFoundException(string message) : base(message) { }
 	}
 
-	public class ComponentName
-	{
-		public ComponentName(string pkg, string cls) { ClassName = cls; }
-		public string ClassName { get; }
-	}
+	public class ComponentName { }
 
 	public class Intent
 	{
@@ -285,7 +281,7 @@ namespace Android.Content
 		/// <summary>Another app takes tel:, sms:, mailto: and file: uris; nothing else is installed.</summary>
 		public ComponentName ResolveActivity(PM.PackageManager pm) =>
 			Component == null && new[] { "tel", "sms", "mailto", "file" }.Contains(Data?.Scheme)
-				? new ComponentName("com.android.other", Action) : null;
+				? new ComponentName() : null;
 	}
 
 	public interface ISharedPreferences

@@ -102,14 +102,14 @@ namespace Android.Support.V4.App
 
 			public Builder(Context context) { }
 
-			public Builder SetSmallIcon(int icon) => With(() => notification.SmallIcon = icon);
+			public Builder SetSmallIcon(int icon) => this;
 			public Builder SetContentTitle(string title) => With(() => notification.Title = title);
 			public Builder SetContentText(string text) => With(() => notification.Text = text);
 			public Builder SetStyle(Style style) => this;
 			public Builder SetAutoCancel(bool autoCancel) => With(() => notification.AutoCancel = autoCancel);
 			public Builder SetContentIntent(PendingIntent intent) => With(() => notification.ContentIntent = intent);
-			public Builder SetPriority(int pri) => With(() => notification.Priority = pri);
-			public Builder SetTicker(string tickerText) => With(() => notification.Ticker = tickerText);
+			public Builder SetPriority(int pri) => this;
+			public Builder SetTicker(string tickerText) => this;
 			public Notification Build() => notification;
 
 			private Builder With(Action set)

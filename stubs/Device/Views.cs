@@ -16,8 +16,7 @@ namespace Android.Graphics
 {
 	public struct Color
 	{
-		public Color(int r, int g, int b) { R = (byte)r; G = (byte)g; B = (byte)b; }
-		public byte R, G, B;
+		public Color(int r, int g, int b) { }
 	}
 
 	public class Bitmap { }
@@ -121,7 +120,6 @@ namespace Android.Views
 		public static class MeasureSpec
 		{
 			public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
-			public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ~0x3FFFFFFF);
 			public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
 		}
 	}
@@ -180,10 +178,9 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-	public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
+	public enum ImeAction { Done = 6 }
 
-	[Flags]
-	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+	public enum HideSoftInputFlags { None = 0 }
 
 	public class InputMethodManager : Java.Lang.Object
 	{
@@ -269,7 +266,7 @@ namespace Android.Widget
 
 		public void SetScaleType(ScaleType scaleType) { }
 
-		public enum ScaleType { Matrix, FitXy, FitStart, FitCenter, FitEnd, Center, CenterCrop, CenterInside }
+		public enum ScaleType { FitXy = 1 }
 	}
 
 	public class TextView : View
@@ -285,7 +282,6 @@ namespace Android.Widget
 		{
 			public EditorActionEventArgs(ImeAction actionId) { ActionId = actionId; }
 			public ImeAction ActionId { get; }
-			public bool Handled { get; set; }
 		}
 	}
 
@@ -343,15 +339,14 @@ namespace Android.Widget
 
 		public bool PerformItemClick(View view, int position, long id)
 		{
-			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+			ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 			return ItemClick != null;
 		}
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Position = position; Id = id; }
+			public ItemClickEventArgs(int position) { Position = position; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 	}
 
