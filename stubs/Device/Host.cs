@@ -78,6 +78,7 @@ namespace Device
 		internal static readonly List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new();
 		internal static DownloadManager Downloads = new();
 		internal static Assembly App;
+		private static Type resource;
 		internal static XElement Manifest;
 		private static int shownToasts, shownAlerts, shownApps;
 
@@ -103,6 +104,7 @@ namespace Device
 			shownToasts = shownAlerts = shownApps = 0;
 			CookieManager.Instance.RemoveAllCookie();
 			App = application.GetType().Assembly;
+			resource = App.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
 			Manifest = XElement.Load(OpenResource("AndroidManifest.xml"));
 			Android.Runtime.ResourceIdManager.UpdateIdValues();
 			var launcher = App.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -154,8 +156,7 @@ namespace Device
 		// Resources: the app's Resource class gives the ids, its embedded files the content.
 
 		internal static Type ResourceClass(string kind) =>
-			App.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null)
-				.GetNestedTypes().FirstOrDefault(t => t.Name.Equals(kind, StringComparison.OrdinalIgnoreCase));
+			resource.GetNestedTypes().FirstOrDefault(t => t.Name.Equals(kind, StringComparison.OrdinalIgnoreCase));
 
 		internal static int ResourceId(string kind, string name) =>
 			(int?)ResourceClass(kind)?.GetFields().FirstOrDefault(f => f.Name.ToLowerInvariant() == name.ToLowerInvariant())?.GetValue(null) ?? 0;
