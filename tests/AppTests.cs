@@ -44,7 +44,7 @@ namespace PriteLix.Engagement.Tests
         {
             var screen = Phone.SignedIn(Phone.Pad);
             Assert.StartsWith("[LaunchPadActivity] " + ConfigurationService.RootDisplayName, screen);
-            Assert.Equal(new[] { 3, 1 }, Host.Tiles().Select(t => ((Android.Widget.TableRow.LayoutParams)t.LayoutParameters).Span));
+            Assert.Equal(new[] { 3, 1 }, Phone.Spans());
 
             screen = Phone.Do("menu");
             Assert.StartsWith("[MyMenuActivity] Menu", screen);

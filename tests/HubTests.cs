@@ -59,14 +59,12 @@ namespace PriteLix.Engagement.Tests
             return Phone.Do("type SignIn_Username " + username, "type SignIn_Password " + password, "click SignIn_Button");
         }
 
-        private static int[] Spans() => Host.Tiles().Select(t => ((Android.Widget.TableRow.LayoutParams)t.LayoutParameters).Span).ToArray();
-
         [Fact]
         public void SignInReachesTheLaunchPadAndRegistersTheDevice()
         {
             var screen = SignIn("amy", "amy-pass-1");
             Assert.StartsWith("[LaunchPadActivity] [Dev] " + Configuration.HomepageTitle, screen);
-            Assert.Equal(new[] { 3, 1, 1, 1 }, Spans());
+            Assert.Equal(new[] { 3, 1, 1, 1 }, Phone.Spans());
             Assert.Equal(("amy", "amy-pass-1", "Example Client 1"), (CredentialsService.Username, CredentialsService.Password, CredentialsService.ClientName));
             Assert.Equal((DeviceIdentificationService.UniqueId, PushNotificationService.PushNotificationHandle), HubServer.Devices["amy"]);
             Assert.False(string.IsNullOrEmpty(HubServer.Devices["amy"].PnsHandle));
@@ -121,7 +119,7 @@ namespace PriteLix.Engagement.Tests
 
             screen = Phone.Do("tap 0");
             Assert.StartsWith("[LaunchPadActivity] Offers", screen);
-            Assert.Equal(new[] { 1, 3 }, Spans());
+            Assert.Equal(new[] { 1, 3 }, Phone.Spans());
 
             screen = Phone.Do("back", "tap 1");
             Assert.StartsWith("[WebActivity] Cinema", screen);

@@ -53,6 +53,8 @@ namespace PriteLix.Engagement.Tests
             return Restart();
         }
 
+        public static int[] Spans() => Host.Tiles().Select(t => ((Android.Widget.TableRow.LayoutParams)t.LayoutParameters).Span).ToArray();
+
         public static byte[] Png(int width, int height)
         {
             using var bitmap = new SKBitmap(width, height);

@@ -31,7 +31,7 @@ namespace Android.Runtime
 	{
 		/// <summary>Has the app's Resource class set the ids of the libraries' resources.</summary>
 		public static void UpdateIdValues() =>
-			Host.ResourceClass("Layout").DeclaringType.GetMethod("UpdateIdValues")?.Invoke(null, null);
+			Host.Resource.GetMethod("UpdateIdValues")?.Invoke(null, null);
 	}
 }
 

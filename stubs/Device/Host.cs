@@ -78,7 +78,7 @@ namespace Device
 		internal static readonly List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new();
 		internal static DownloadManager Downloads = new();
 		internal static Assembly App;
-		private static Type resource;
+		internal static Type Resource;
 		internal static XElement Manifest;
 		private static int shownToasts, shownAlerts, shownApps;
 
@@ -104,7 +104,7 @@ namespace Device
 			shownToasts = shownAlerts = shownApps = 0;
 			CookieManager.Instance.RemoveAllCookie();
 			App = application.GetType().Assembly;
-			resource = App.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
+			Resource = App.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
 			Manifest = XElement.Load(OpenResource("AndroidManifest.xml"));
 			Android.Runtime.ResourceIdManager.UpdateIdValues();
 			var launcher = App.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -156,7 +156,7 @@ namespace Device
 		// Resources: the app's Resource class gives the ids, its embedded files the content.
 
 		internal static Type ResourceClass(string kind) =>
-			resource.GetNestedTypes().FirstOrDefault(t => t.Name.Equals(kind, StringComparison.OrdinalIgnoreCase));
+			Resource.GetNestedTypes().FirstOrDefault(t => t.Name.Equals(kind, StringComparison.OrdinalIgnoreCase));
 
 		internal static int ResourceId(string kind, string name) =>
 			(int?)ResourceClass(kind)?.GetFields().FirstOrDefault(f => f.Name.ToLowerInvariant() == name.ToLowerInvariant())?.GetValue(null) ?? 0;
