@@ -132,7 +132,7 @@ namespace PriteLix.Engagement.Tests
         public void ADocumentLinkDownloadsAndOpensTheDocument()
         {
             SignIn("amy", "amy-pass-1");
-            Phone.Do("tap 1", "link /customerhub/GetDocument.aspx?id=1");
+            Phone.Do("tap 2", "tap 1", "link /customerhub/GetDocument.aspx?id=1");
             var viewer = Host.OtherApps.Single();
             Assert.Equal(Intent.ActionView, viewer.Action);
             Assert.Equal(File.ReadAllBytes(Path.Combine(hub.Data, "documents", "1.pdf")), File.ReadAllBytes(viewer.Data.Path));

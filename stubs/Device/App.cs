@@ -84,7 +84,7 @@ namespace Android.App
 				return;
 			IsFinishing = true;
 			Host.Activities.Remove(this);
-			Host.Post(OnDestroy);
+			Host.Post(() => { OnDestroy(); Host.Receivers.RemoveAll(r => r.Context == this); });
 		}
 	}
 
