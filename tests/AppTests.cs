@@ -79,10 +79,11 @@ namespace PriteLix.Engagement.Tests
         public void DeviceLinksGoToOtherAppsAndTheHubRootIsRefused()
         {
             Phone.Start();
-            Phone.Do("push Hi|There", "notification", "link tel:01234", "link mailto:help@example.com", "alert tel:0800", "alert Hello");
+            Phone.Do("push Hi|There", "notification", "link tel:01234", "link mailto:help@example.com", "alert tel:0800", "alert Hello",
+                "geo https://" + ConfigurationService.HapiDomain, "geo https://gym.example");
             Assert.Equal(new[] { Intent.ActionDial + " tel:01234", Intent.ActionSendto + " mailto:help@example.com", Intent.ActionDial + " tel:0800" },
                 Host.OtherApps.Select(i => i.Action + " " + i.Data));
-            Assert.Equal(new[] { "Hello" }, Host.Alerts);
+            Assert.Equal(new[] { "Hello", "location for https://" + ConfigurationService.HapiDomain + " allowed", "location for https://gym.example refused" }, Host.Alerts);
 
             var screen = Phone.Do("link https://" + ConfigurationService.HapiDomain + "/");
             Assert.Contains("toast: Operation is not allowed.", screen);

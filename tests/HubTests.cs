@@ -17,6 +17,8 @@ namespace PriteLix.Engagement.Tests
     {
         public readonly string Data = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid().ToString("N"));
         public readonly string Domain;
+        /// <summary>Called with each request's path before the hub answers it.</summary>
+        public Action<string> BeforeAnswer;
         private readonly WebApplication hub;
 
         public HubFixture()
@@ -28,6 +30,11 @@ namespace PriteLix.Engagement.Tests
                 File.Copy(file, copy);
             }
             hub = HubServer.Create(new[] { "--urls", "https://127.0.0.1:0" }, Data);
+            hub.Use(async (context, next) =>
+            {
+                BeforeAnswer?.Invoke(context.Request.Path);
+                await next();
+            });
             hub.StartAsync().Wait();
             Domain = "localhost:" + new Uri(hub.Urls.First()).Port;
         }
@@ -111,6 +118,23 @@ namespace PriteLix.Engagement.Tests
         }
 
         [Fact]
+        public void CancellingTheSiteMapDownloadOpensTheLaunchPadOnce()
+        {
+            SignIn("amy", "amy-pass-1");
+            foreach (var file in Directory.GetFiles(PlatformService.Service.GetSiteMapCachePath()))
+                File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddDays(-1));
+            hub.BeforeAnswer = path =>
+            {
+                hub.BeforeAnswer = null;
+                Host.MainThread.Post(_ => Host.Dialog.Cancel(), null);
+            };
+
+            var screen = Phone.Restart();
+            Assert.StartsWith("[LaunchPadActivity]", screen);
+            Assert.Single(Host.Activities);
+        }
+
+        [Fact]
         public void TilesOpenTheirZoneOrPageOrSayNotImplemented()
         {
             SignIn("amy", "amy-pass-1");
@@ -132,10 +156,19 @@ namespace PriteLix.Engagement.Tests
         public void ADocumentLinkDownloadsAndOpensTheDocument()
         {
             SignIn("amy", "amy-pass-1");
-            Phone.Do("tap 2", "tap 1", "link /customerhub/GetDocument.aspx?id=1");
+            Phone.Do("tap 2");
             var viewer = Host.OtherApps.Single();
             Assert.Equal(Intent.ActionView, viewer.Action);
             Assert.Equal(File.ReadAllBytes(Path.Combine(hub.Data, "documents", "1.pdf")), File.ReadAllBytes(viewer.Data.Path));
+
+            Phone.Do("back", "tap 1", "link /customerhub/GetDocument.aspx?id=1", "link /customerhub/GetDocument.aspx?id=1");
+            Assert.Equal(3, Host.OtherApps.Count);
+
+            File.WriteAllText(Path.Combine(hub.Data, "documents", "2.dat"), "no viewer for this");
+            var screen = Phone.Do("link /customerhub/GetDocument.aspx?id=2");
+            Assert.StartsWith("[WebActivity] Cinema", screen);
+            Assert.Equal(3, Host.OtherApps.Count);
+            Assert.True(File.Exists(Path.Combine(Phone.Home, "sdcard", "Download", "Document2.dat")));
         }
 
         [Fact]

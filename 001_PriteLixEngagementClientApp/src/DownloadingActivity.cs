@@ -35,6 +35,9 @@ namespace PriteLix.Engagement.ClientApp
 				application.Hierarchy = await SiteMapService.DownloadAsync();
 				TrackingService.TrackDownloadedSiteMap(CredentialsService.ClientName);
 
+				// A cancelled dialog has already started the next activity.
+				if (this.IsFinishing) return;
+
 				this.dlg.Dismiss();
 				Utilities.StartNextActivity(this);
 				this.Finish();

@@ -80,7 +80,8 @@ namespace PriteLix.Engagement.ClientApp
 
 		public override void OnGeolocationPermissionsShowPrompt (string origin, GeolocationPermissions.ICallback callback)
 		{
-			callback.Invoke (origin, true, false);
+			// Only the hub's own pages get the location.
+			callback.Invoke (origin, WebActivity.MyWebViewClient.IsHubUrl(origin), false);
 		}
 
 		public override bool OnJsAlert (WebView view, string url, string message, JsResult result)

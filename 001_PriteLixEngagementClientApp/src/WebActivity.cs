@@ -20,6 +20,7 @@ namespace PriteLix.Engagement.ClientApp
     public class WebActivity : MyActivity
     {
         private WebView webView;
+        private MyWebViewClient client;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -51,18 +52,9 @@ namespace PriteLix.Engagement.ClientApp
 
             var uri = Intent.GetStringExtra("URL");
 
-            var client = new MyWebViewClient(this);
+            client = new MyWebViewClient(this);
 
             webView = FindViewById<WebView>(Resource.Id.WebActivityWebView);
-
-            // Runs the routing rules on the initial URL too. If the client handles the URL itself
-            // (a download, a dial link, a sign-in redirect and so on), this activity has nothing
-            // to show.
-            if (client.ShouldOverrideUrlLoading(webView, uri))
-            {
-                Finish();
-                return;
-            }
 
             webView.SetWebViewClient(client);
 
@@ -87,6 +79,15 @@ namespace PriteLix.Engagement.ClientApp
 
             client.BusyDialog = busy;
 
+            // Runs the routing rules on the initial URL too. If the client hands the URL elsewhere
+            // (a dial link, a sign-in redirect and so on), this activity has nothing to show. A
+            // download or the login endpoint the client loads into this web view itself.
+            if (client.ShouldOverrideUrlLoading(webView, uri))
+            {
+                if (!client.LoadingInView) Finish();
+                return;
+            }
+
             // Shown before LoadUrl. OnPageFinished hides it and OnPageStarted shows it again for
             // each navigation.
             client.ShowDialog();
@@ -101,6 +102,7 @@ namespace PriteLix.Engagement.ClientApp
                 webView.OnPause();
                 webView.Destroy();
             }
+            if (client != null) client.UnregisterDownloadReceiver();
 
             base.OnDestroy();
         }
@@ -138,6 +140,7 @@ namespace PriteLix.Engagement.ClientApp
         {
             private Activity activity;
             private ProgressDialog busyDialog;
+            private MyBroadcastReceiver downloadReceiver;
 
             public MyWebViewClient(Activity activity)
             {
@@ -147,6 +150,24 @@ namespace PriteLix.Engagement.ClientApp
             {
                 get { return busyDialog; }
                 set { busyDialog = value; }
+            }
+
+            /// <summary>
+            /// Set when the client loads a URL into the web view itself instead of letting it load.
+            /// </summary>
+            public bool LoadingInView { get; private set; }
+
+            /// <summary>
+            /// The download completion receiver is registered once, and unregistered when the
+            /// activity is destroyed.
+            /// </summary>
+            public void UnregisterDownloadReceiver()
+            {
+                if (downloadReceiver != null)
+                {
+                    activity.UnregisterReceiver(downloadReceiver);
+                    downloadReceiver = null;
+                }
             }
 
             public void HideDialog()
@@ -190,11 +211,17 @@ namespace PriteLix.Engagement.ClientApp
             }
 
             /// <summary>
-            /// This is also called directly from OnCreate with the start URL. The new System.Uri
-            /// call throws when given a relative URL.
+            /// This is also called directly from OnCreate with the start URL, which may be
+            /// root-relative.
             /// </summary>
             public override bool ShouldOverrideUrlLoading(WebView view, string url)
             {
+                // A root-relative path is made absolute against the hub domain.
+                if (url.StartsWith("/"))
+                {
+                    url = "https://" + ConfigurationService.HapiDomain + url;
+                }
+
                 // Navigation to the hub root is refused, and the activity closes.
                 if (ConnectionService.UriIsHapiRoot(new System.Uri(url)))
                 {
@@ -203,20 +230,19 @@ namespace PriteLix.Engagement.ClientApp
                     return true;
                 }
 
-                // A root-relative path is made absolute against the hub domain.
-                if (url.StartsWith("/"))
-                {
-                    url = "https://" + ConfigurationService.HapiDomain + url;
-                }
-
                 // Handle downloads within our framework
                 if (url.ToLower().Contains("/getdocument.aspx")
                  || url.ToLower().EndsWith(".pdf"))
                 {
-                    // Registers a new download listener and completion receiver for each document
-                    // link, then loads the URL so the WebView raises OnDownloadStart.
+                    // Sets the download listener and, once, the completion receiver, then loads the
+                    // URL so the WebView raises OnDownloadStart.
                     view.SetDownloadListener(new DownloadListener(activity));
-                    activity.RegisterReceiver(new MyBroadcastReceiver(view), new IntentFilter(DownloadManager.ActionDownloadComplete));
+                    if (downloadReceiver == null)
+                    {
+                        downloadReceiver = new MyBroadcastReceiver(view);
+                        activity.RegisterReceiver(downloadReceiver, new IntentFilter(DownloadManager.ActionDownloadComplete));
+                    }
+                    LoadingInView = true;
                     view.LoadUrl(url);
                     return true;
                 }
@@ -256,6 +282,7 @@ namespace PriteLix.Engagement.ClientApp
                         headers.Add("pnshandle", PushNotificationService.PushNotificationHandle);
                     }
 
+                    LoadingInView = true;
                     view.LoadUrl(url, headers);
                     return true;
                 }
@@ -316,7 +343,7 @@ namespace PriteLix.Engagement.ClientApp
             /// Only absolute HTTPS URLs count. The domain is compared with both Authority and Host,
             /// so a configured value with a port still matches.
             /// </summary>
-            private static bool IsHubUrl(string url)
+            internal static bool IsHubUrl(string url)
             {
                 System.Uri parsed;
                 if (!System.Uri.TryCreate(url, UriKind.Absolute, out parsed)
@@ -439,7 +466,11 @@ namespace PriteLix.Engagement.ClientApp
                         if ((downloadLocalUri != null))
                         {
                             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(downloadLocalUri));
-                            context.StartActivity(intent);
+                            // Starting an intent that no installed app handles would throw.
+                            if (intent.ResolveActivity(context.PackageManager) != null)
+                            {
+                                context.StartActivity(intent);
+                            }
                             // Leaves the document URL in the WebView history, so Back returns to
                             // the page that linked it.
                             view.GoBack();

@@ -25,10 +25,13 @@ namespace PriteLix.Engagement.Common
         public static void ReportErrorOnceOnly(Exception ex, string extraInfoKey, string extraInfoValue)
         {
             var key = string.Join("|", ex.Message, extraInfoKey, extraInfoValue);
-            if (!reportedErrors.Contains(key))
+            lock (reportedErrors)
             {
-                ReportError(ex, extraInfoKey, extraInfoValue);
-                reportedErrors.Add(key);
+                if (!reportedErrors.Contains(key))
+                {
+                    ReportError(ex, extraInfoKey, extraInfoValue);
+                    reportedErrors.Add(key);
+                }
             }
         }
 

@@ -207,6 +207,8 @@ namespace Android.Content
 			Host.Receivers.Add((this, receiver, filter));
 			return null;
 		}
+
+		public void UnregisterReceiver(BroadcastReceiver receiver) => Host.Receivers.RemoveAll(r => r.Receiver == receiver);
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -278,9 +280,9 @@ namespace Android.Content
 		public long GetLongExtra(string name, long defaultValue) => extras.TryGetValue(name, out var value) && value is long l ? l : defaultValue;
 		public object GetParcelableExtra(string name) => extras.TryGetValue(name, out var value) ? value : null;
 
-		/// <summary>Another app takes tel:, sms:, mailto: and file: uris; nothing else is installed.</summary>
+		/// <summary>Another app takes tel:, sms:, mailto: uris and PDF files; nothing else is installed.</summary>
 		public ComponentName ResolveActivity(PM.PackageManager pm) =>
-			Component == null && new[] { "tel", "sms", "mailto", "file" }.Contains(Data?.Scheme)
+			Component == null && (new[] { "tel", "sms", "mailto" }.Contains(Data?.Scheme) || (Data?.Scheme == "file" && Data.Path.EndsWith(".pdf")))
 				? new ComponentName() : null;
 	}
 
