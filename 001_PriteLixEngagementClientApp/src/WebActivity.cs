@@ -333,7 +333,7 @@ namespace PriteLix.Engagement.ClientApp
             /// ResolveActivity returns null when no installed app handles the intent. Starting such
             /// an intent would throw.
             /// </summary>
-            private bool IsSupported(Context context, Intent intent)
+            private static bool IsSupported(Context context, Intent intent)
             {
                 var manager = context.PackageManager;
                 return intent.ResolveActivity(manager) != null;
@@ -466,8 +466,7 @@ namespace PriteLix.Engagement.ClientApp
                         if ((downloadLocalUri != null))
                         {
                             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(downloadLocalUri));
-                            // Starting an intent that no installed app handles would throw.
-                            if (intent.ResolveActivity(context.PackageManager) != null)
+                            if (IsSupported(context, intent))
                             {
                                 context.StartActivity(intent);
                             }
