@@ -60,7 +60,7 @@ namespace PriteLix.Engagement.Common
         {
             string imagePath = Path.Combine(imageDirectory, item.ImageFilename);
 
-            var dimensions = PlatformService.GetmImageDimensions(imagePath);
+            var dimensions = PlatformService.GetImageDimensions(imagePath);
             float imageAspect = ((float)dimensions.Width) / (dimensions.Height);
             // This table code is a bit weird because it means any image that is too short will automatically be in a 3-column view.
             int columns = dimensions.Width > dimensions.Height ? 3 : 1;

@@ -86,7 +86,7 @@ namespace PriteLix.Engagement.Common
             return platform.GetLastWriteTimeUtc(path);
         }
 
-        internal static ImageDimensions GetmImageDimensions(string path)
+        internal static ImageDimensions GetImageDimensions(string path)
         {
             return platform.GetImageDimensions(path);
         }
