@@ -34,11 +34,11 @@ namespace PriteLix.Engagement.ClientApp
                     // Fits the width and derives the height from the drawable's aspect ratio,
                     // rounding up so the image is never cropped. For example, width 600 with a
                     // 300x100 drawable gives a height of 200.
-                    height = (int)Math.Ceiling((float)width * (float)d.IntrinsicHeight / (float)d.IntrinsicWidth);
+                    height = (int)Math.Ceiling((float)width * d.IntrinsicHeight / d.IntrinsicWidth);
                 }
                 else
                 {
-                    width = (int)Math.Ceiling((float)height * (float)d.IntrinsicWidth / (float)d.IntrinsicHeight);
+                    width = (int)Math.Ceiling((float)height * d.IntrinsicWidth / d.IntrinsicHeight);
                 }
 
                 SetMeasuredDimension(width, height);
